@@ -148,11 +148,16 @@ namespace cmdlet
                     while (true)
                     {
                         string cmdName = Console.ReadLine();
+                        // The end of standard input ends the program.
+                        if (cmdName == null)
+                        {
+                            break;
+                        }
                         // Each input line is expected as "<digit><any char><command>", for example
                         // "1 Get-Mailbox". The first character is the trace flag, and the second
-                        // character is skipped.
-                        string DebugValue = cmdName.Substring(0, 1);
-                        string cmdNameAndParameters = cmdName.Substring(2);
+                        // character is skipped. A shorter line has an empty flag or command.
+                        string DebugValue = cmdName.Substring(0, Math.Min(1, cmdName.Length));
+                        string cmdNameAndParameters = cmdName.Substring(Math.Min(2, cmdName.Length));
                         try
                         {
                             DebugFlag = int.Parse(DebugValue);
@@ -176,9 +181,8 @@ namespace cmdlet
                             Trace_Info("Exception Input command : " + cmdName.ToString());
                             string exceptionvalue = string.Format("\r\nError in script : {0}\r\n", ex.Message);
                             Console.WriteLine(exceptionvalue);
-                            // The separator tells the reader that this answer is over, so every
-                            // path that writes an answer ends with it.
-                            Console.WriteLine("<---#--->");
+                            // The separator that ends this answer is written once, after the
+                            // command on this line has run.
                             Trace_Info(exceptionvalue.ToString());
                             Trace_Info("<---#---> ");
                             DebugFlag = 0;

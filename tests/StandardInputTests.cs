@@ -2,10 +2,7 @@ namespace cmdlet.Tests
 {
     using Xunit;
 
-    /// <summary>
-    /// One command a line from standard input. The end of input ends the program with an
-    /// exception, so only standard output is read.
-    /// </summary>
+    /// <summary>One command a line from standard input; the end of input ends the program.</summary>
     public class StandardInputTests
     {
         static string[] Answers(string input)
@@ -36,9 +33,21 @@ namespace cmdlet.Tests
         {
             string[] answers = Answers("x $b = 7\n0 $b\n");
 
-            Assert.Equal(4, answers.Length);
+            Assert.Equal(3, answers.Length);
             Assert.StartsWith("\r\nError in script : ", answers[0]);
-            Assert.Equal("7", answers[2].Trim());
+            Assert.Equal("7", answers[1].Trim());
+        }
+
+        [Fact]
+        public void LinesShorterThanTwoCharactersAreAnsweredAndTheEndOfInputEndsTheProgram()
+        {
+            var (exitCode, output) = Agent.Run(Agent.NewHome(withAgent: true), "\n1\n0 $d = 8\n0 $d\n", "2010", "0");
+
+            string[] answers = output.Split("<---#--->\n");
+            Assert.Equal(0, exitCode);
+            Assert.Equal(5, answers.Length);
+            Assert.StartsWith("\r\nError in script : ", answers[0]);
+            Assert.Equal("8", answers[3].Trim());
         }
     }
 }
