@@ -97,7 +97,6 @@ namespace cmdlet
                         cmdNameAndParameters += " " + args[i].ToString();
                     }
                     Trace_Info("Input Argument command : " +  cmdNameAndParameters.ToString());
-                    Command cmdt = new Command(cmdNameAndParameters);
                     Pipeline pipelinet = runspace.CreatePipeline();
                     try
                     {
@@ -200,7 +199,6 @@ namespace cmdlet
                             FirstTimeExecute = false;
                         }
                         Trace_Info("Input command : " + cmdName.ToString());
-                        Command cmd = new Command(cmdNameAndParameters);
                         Pipeline pipeline = runspace.CreatePipeline();
                         try
                         {
@@ -224,7 +222,6 @@ namespace cmdlet
                             }
                             else
                             {
-                                StringBuilder stringBuilder = new StringBuilder();
                                 foreach (PSObject obj in results)
                                 {
 
