@@ -94,9 +94,9 @@ namespace cmdlet
                     // is parsed.
                     for (i = 3; i < args.Length; i++)
                     {
-                        cmdNameAndParameters += " " + args[i].ToString();
+                        cmdNameAndParameters += " " + args[i];
                     }
-                    Trace_Info("Input Argument command : " +  cmdNameAndParameters.ToString());
+                    Trace_Info("Input Argument command : " + cmdNameAndParameters);
                     Pipeline pipelinet = runspace.CreatePipeline();
                     try
                     {
@@ -136,8 +136,8 @@ namespace cmdlet
                         Console.WriteLine("0");
 
                         string exception = string.Format("\r\nError in script : {0}\r\n", ex.Message);
-                        Trace_Info(exception.ToString());
-                        Console.WriteLine(exception.ToString());
+                        Trace_Info(exception);
+                        Console.WriteLine(exception);
                         pipelinet.Dispose();
                     }
                 }
@@ -177,12 +177,12 @@ namespace cmdlet
                                 Trace_Info("********** Start of Cmdlet Trace ************");
                                 FirstTimeExecute = false;
                             }
-                            Trace_Info("Exception Input command : " + cmdName.ToString());
+                            Trace_Info("Exception Input command : " + cmdName);
                             string exceptionvalue = string.Format("\r\nError in script : {0}\r\n", ex.Message);
                             Console.WriteLine(exceptionvalue);
                             // The separator that ends this answer is written once, after the
                             // command on this line has run.
-                            Trace_Info(exceptionvalue.ToString());
+                            Trace_Info(exceptionvalue);
                             Trace_Info("<---#---> ");
                             DebugFlag = 0;
                         }
@@ -198,7 +198,7 @@ namespace cmdlet
                             Trace_Info("********** Start of Cmdlet Trace ************" );
                             FirstTimeExecute = false;
                         }
-                        Trace_Info("Input command : " + cmdName.ToString());
+                        Trace_Info("Input command : " + cmdName);
                         Pipeline pipeline = runspace.CreatePipeline();
                         try
                         {
@@ -248,7 +248,7 @@ namespace cmdlet
                             string exceptionvalue = string.Format("\r\nError in script : {0}\r\n", ex.Message);
                             Console.WriteLine(exceptionvalue);
                             Console.WriteLine("<---#--->");
-                            Trace_Info(exceptionvalue.ToString());
+                            Trace_Info(exceptionvalue);
                             Trace_Info("<---#---> ");
                             pipeline.Dispose();
                         }
