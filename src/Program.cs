@@ -110,8 +110,8 @@ namespace cmdlet
                         {
                             // The caller reads "0" as failure, followed by the error records.
                             Console.WriteLine("0");  // Indicate Failure
-                            Collection<object> input = pipelinet.Error.ReadToEnd();
-                            foreach (object value in input)
+                            Collection<object> errors = pipelinet.Error.ReadToEnd();
+                            foreach (object value in errors)
                             {
                                 Console.WriteLine(value.ToString());
                                 Trace_Info("Error : " + value.ToString());
@@ -146,17 +146,17 @@ namespace cmdlet
                     // Creates a Cmdlet Command object from Console Input
                     while (true)
                     {
-                        string cmdName = Console.ReadLine();
+                        string inputLine = Console.ReadLine();
                         // The end of standard input ends the program.
-                        if (cmdName == null)
+                        if (inputLine == null)
                         {
                             break;
                         }
                         // Each input line is expected as "<digit><any char><command>", for example
                         // "1 Get-Mailbox". The first character is the trace flag, and the second
                         // character is skipped. A shorter line has an empty flag or command.
-                        string DebugValue = cmdName.Substring(0, Math.Min(1, cmdName.Length));
-                        string cmdNameAndParameters = cmdName.Substring(Math.Min(2, cmdName.Length));
+                        string DebugValue = inputLine.Substring(0, Math.Min(1, inputLine.Length));
+                        string cmdNameAndParameters = inputLine.Substring(Math.Min(2, inputLine.Length));
                         try
                         {
                             DebugFlag = int.Parse(DebugValue);
@@ -177,7 +177,7 @@ namespace cmdlet
                                 Trace_Info("********** Start of Cmdlet Trace ************");
                                 FirstTimeExecute = false;
                             }
-                            Trace_Info("Exception Input command : " + cmdName);
+                            Trace_Info("Exception Input command : " + inputLine);
                             string exceptionvalue = string.Format("\r\nError in script : {0}\r\n", ex.Message);
                             Console.WriteLine(exceptionvalue);
                             // The separator that ends this answer is written once, after the
@@ -198,7 +198,7 @@ namespace cmdlet
                             Trace_Info("********** Start of Cmdlet Trace ************" );
                             FirstTimeExecute = false;
                         }
-                        Trace_Info("Input command : " + cmdName);
+                        Trace_Info("Input command : " + inputLine);
                         Pipeline pipeline = runspace.CreatePipeline();
                         try
                         {
@@ -210,8 +210,8 @@ namespace cmdlet
                             //Check for Error
                             if ((pipeline.Error != null) && (pipeline.Error.Count > 0))
                             {
-                                Collection<object> input = pipeline.Error.ReadToEnd();
-                                foreach (object value in input)
+                                Collection<object> errors = pipeline.Error.ReadToEnd();
+                                foreach (object value in errors)
                                 {
                                     // In line mode, errors carry an "Error: " prefix instead of
                                     // the "0"/"1" status line used in one-shot mode.
